@@ -64,7 +64,7 @@ namespace Dalnelio.WebFillerLite.Configuration
                             memStream.Position = 0;
                             memStream.Read(memStreamBytes, 0, memStreamBytes.Length);
 
-                            return Encoding.Default.GetString(memStreamBytes);
+                            return Convert.ToBase64String(memStreamBytes);
                         }
                     }
                 }
@@ -74,7 +74,7 @@ namespace Dalnelio.WebFillerLite.Configuration
         public string Decrypt(string encryptedText)
         {
             using (MemoryStream memStream =
-                new MemoryStream(Encoding.Default.GetBytes(encryptedText)))
+                new MemoryStream(Convert.FromBase64String(encryptedText)))
             {
                 using (ICryptoTransform transform = m_algorithm.CreateDecryptor(m_key, m_iv))
                 {
