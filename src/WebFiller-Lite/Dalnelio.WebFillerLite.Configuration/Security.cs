@@ -49,6 +49,9 @@ namespace Dalnelio.WebFillerLite.Configuration
         {
             using (MemoryStream memStream = new MemoryStream())
             {
+                m_algorithm.GenerateIV();
+                m_iv = m_algorithm.IV;
+                memStream.Write(m_iv, 0, m_iv.Length);
                 using (ICryptoTransform transform = m_algorithm.CreateEncryptor(m_key, m_iv))
                 {
                     using (CryptoStream cryptoStream = new CryptoStream(memStream, transform, CryptoStreamMode.Write))
@@ -76,9 +79,10 @@ namespace Dalnelio.WebFillerLite.Configuration
             using (MemoryStream memStream =
                 new MemoryStream(Convert.FromBase64String(encryptedText)))
             {
+                memStream.Read(m_iv, 0, m_iv.Length);
                 using (ICryptoTransform transform = m_algorithm.CreateDecryptor(m_key, m_iv))
                 {
-                    memStream.Position = 0;
+                    memStream.Position = m_iv.Length;
                     using (CryptoStream cryptoStream = new CryptoStream(memStream, transform, CryptoStreamMode.Read))
                     {
                         using (StreamReader streamReader = new StreamReader(cryptoStream))
