@@ -37,7 +37,7 @@ namespace Dalnelio.WebFillerLite.Configuration
         public Properties(string encryptionKey)
             : this()
         {
-            m_encrpytionKey = encryptionKey;
+            m_encryptionKey = encryptionKey;
         }
 
         #endregion // Construction
@@ -151,7 +151,7 @@ namespace Dalnelio.WebFillerLite.Configuration
                 if (stringVal.StartsWith(ENCRYPTION_PREFIX) && stringVal.EndsWith(ENCRYPTION_SUFFIX))
                 {
                     stringVal = stringVal.Replace(ENCRYPTION_PREFIX, "");
-                    return new Security(m_encrpytionKey).Decrypt(stringVal);
+                    return new Security(m_encryptionKey).Decrypt(stringVal);
                 }
             }
             return val;
@@ -186,7 +186,7 @@ namespace Dalnelio.WebFillerLite.Configuration
             if (encrypt)
             {
                 val = string.Format("{0}{1}{2}", ENCRYPTION_PREFIX,
-                    new Security(m_encrpytionKey).Encrypt(val), ENCRYPTION_SUFFIX);
+                    new Security(m_encryptionKey).Encrypt(val), ENCRYPTION_SUFFIX);
             }
             SetSetting(key, (object)val);
         }
@@ -213,7 +213,7 @@ namespace Dalnelio.WebFillerLite.Configuration
         private static Type[] m_knownTypes = new Type[] { typeof(FormWindowState) };
 
         private Dictionary<string, object> m_settings;
-        private string m_encrpytionKey;
+        private string m_encryptionKey;
         private bool m_alwaysLoadFromFile;
 
         #endregion // Data Members

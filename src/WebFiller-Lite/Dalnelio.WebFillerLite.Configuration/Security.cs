@@ -56,11 +56,11 @@ namespace Dalnelio.WebFillerLite.Configuration
                 {
                     using (CryptoStream cryptoStream = new CryptoStream(memStream, transform, CryptoStreamMode.Write))
                     {
-                        using (StreamWriter stramWriter = new StreamWriter(cryptoStream))
+                        using (StreamWriter streamWriter = new StreamWriter(cryptoStream))
                         {
-                            stramWriter.Write(plainText);
+                            streamWriter.Write(plainText);
 
-                            stramWriter.Flush();
+                            streamWriter.Flush();
                             cryptoStream.FlushFinalBlock();
 
                             byte[] memStreamBytes = new byte[memStream.Length];
