@@ -17,7 +17,7 @@ namespace Example
             }
 
             Properties properties = new Properties("example key");
-            properties.SetSetting(Setting.UserName, (object)args[0]);
+            properties.SetSetting(Setting.UserName, args[0]);
             properties.SetSetting(Setting.Password, args[1], true);
             properties.SetSetting(Setting.WindowState, FormWindowState.Maximized);
             properties.Save();

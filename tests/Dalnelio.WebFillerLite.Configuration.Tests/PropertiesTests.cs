@@ -38,7 +38,7 @@ namespace Dalnelio.WebFillerLite.Configuration.Tests
         public void EnumKeysAreSavedUnderTheMemberName()
         {
             Properties properties = new Properties();
-            properties.SetSetting(Key.UserName, (object)"alice");
+            properties.SetSetting(Key.UserName, "alice");
             properties.Save();
 
             Properties read = new Properties();

@@ -5,7 +5,6 @@ namespace Dalnelio.WebFillerLite.Configuration
     using System.IO;
     using System.Reflection;
     using System.Windows.Forms;
-    using System.Xml.Serialization;
 
     using Leap.Utilities;
 
@@ -51,8 +50,7 @@ namespace Dalnelio.WebFillerLite.Configuration
         {
             string assemblyLocation = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             DirectoryInfo dirInfo = new DirectoryInfo(assemblyLocation);
-            string result = dirInfo.FullName;
-            return result;
+            return dirInfo.FullName;
         }
 
         /// <summary>
@@ -188,7 +186,7 @@ namespace Dalnelio.WebFillerLite.Configuration
                 val = string.Format("{0}{1}{2}", ENCRYPTION_PREFIX,
                     new Security(m_encryptionKey).Encrypt(val), ENCRYPTION_SUFFIX);
             }
-            SetSetting(key, (object)val);
+            SetSetting(key, val);
         }
         public void SetSetting(Enum key, string val, bool encrypt)
         {
